@@ -1,0 +1,168 @@
+using System;
+using System.Configuration;
+using System.Globalization;
+using System.IO;
+using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
+using LoyaltyCardHelperUtil;
+using log4net;
+using Npgsql;
+
+namespace LoyaltyCardImplementation
+{
+    /// <summary>
+    /// Loyalty card operations of the service, on the database named by the settings
+    /// </summary>
+    public class Implementation
+    {
+        private static readonly ILog Log = LogManager.GetLogger(typeof(Implementation));
+
+        /// <summary>Card search condition: "CardNo = 'xxxxxxxxx'" or "BarCode = 'xxxxxxxxx'"</summary>
+        private static readonly Regex SearchCard = new Regex(@"^\s*(CardNo|BarCode)\s*=\s*'([^']*)'\s*$", RegexOptions.IgnoreCase);
+
+        private readonly string clientAddress;
+
+        /// <summary>Settings of applicationContext.config; null when the host's own are read</summary>
+        private readonly Configuration applicationContext;
+
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        /// <param name="isWebApp">True: read the host's settings; false: those of applicationContext.config</param>
+        /// <param name="clientAddress">Caller's address, for the log</param>
+        public Implementation(bool isWebApp, string clientAddress)
+        {
+            this.clientAddress = clientAddress;
+            if (!isWebApp)
+            {
+                ExeConfigurationFileMap map = new ExeConfigurationFileMap { ExeConfigFilename = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "applicationContext.config") };
+                this.applicationContext = ConfigurationManager.OpenMappedExeConfiguration(map, ConfigurationUserLevel.None);
+            }
+        }
+
+        private int SifraPreduzeca => int.Parse(this.Setting("SifraPreduzeca"));
+
+        private int JezikId => int.Parse(this.Setting("JezikId"));
+
+        /// <summary>
+        /// Card information for the company and language of the settings
+        /// </summary>
+        public LoyaltyCardInfo GetCardInfo(string searchCard, int fk_orgjed)
+        {
+            return this.GetCardInfo(this.SifraPreduzeca, this.JezikId, searchCard, fk_orgjed);
+        }
+
+        /// <summary>
+        /// Card information; not valid when not found or limited to another organisation unit than fk_orgjed (0: any)
+        /// </summary>
+        public LoyaltyCardInfo GetCardInfo(int sifraPreduzeca, int jezik_id, string searchCard, int fk_orgjed)
+        {
+            this.WriteLog();
+            Match match = SearchCard.Match(searchCard ?? string.Empty);
+            using (NpgsqlConnection connection = this.Open())
+            {
+                return FindCard(connection, sifraPreduzeca, jezik_id, match.Success ? match.Groups[1].Value : null, match.Groups[2].Value, fk_orgjed);
+            }
+        }
+
+        public VoucherStatusInfo GetSetVoucherInfo(string voucher, VoucherStatusType? voucherStatus, string card, int? fk_oj, int? brojkase, int? fk_kasir, Guid? id_racuna, bool revertToActive)
+        {
+            throw new NotImplementedException();
+        }
+
+        public VoucherStatusInfo GetSetVoucherInfo(int sifraPreduzeca, int jezik_id, string voucher, VoucherStatusType? voucherStatus, string card, int? fk_oj, int? brojkase, int? fk_kasir, Guid? id_racuna, bool revertToActive)
+        {
+            throw new NotImplementedException();
+        }
+
+        public VoucherStatusInfo GetSetVoucherInfoLite(string voucher, VoucherStatusType? voucherStatus, int? fk_oj, int? brojkase, int? fk_kasir, bool revertToActive)
+        {
+            throw new NotImplementedException();
+        }
+
+        public VoucherStatusInfo GetSetVoucherInfoLite(int sifraPreduzeca, int jezik_id, string voucher, VoucherStatusType? voucherStatus, int? fk_oj, int? brojkase, int? fk_kasir, bool revertToActive)
+        {
+            throw new NotImplementedException();
+        }
+
+        public LoyaltyCardInfo SetTransaction(SetTransactionOnLine sto)
+        {
+            throw new NotImplementedException();
+        }
+
+        public LoyaltyCardInfo SetTransaction(int sifraPreduzeca, int jezik_id, SetTransactionOnLine sto)
+        {
+            throw new NotImplementedException();
+        }
+
+        public LoyaltyCardInfo SetTransactionRetry(SetTransactionOnLineRetry sto)
+        {
+            throw new NotImplementedException();
+        }
+
+        public LoyaltyCardInfo SetTransactionRetry(int sifraPreduzeca, int jezik_id, SetTransactionOnLineRetry sto)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Card whose column (CardNo or BarCode; null: none) holds value, valid in organisation unit fk_orgjed
+        /// </summary>
+        private static LoyaltyCardInfo FindCard(NpgsqlConnection connection, int sifraPreduzeca, int jezik_id, string column, string value, int fk_orgjed)
+        {
+            LoyaltyCardInfo info = new LoyaltyCardInfo();
+            string message = "CardNotFound";
+            if (column != null)
+            {
+                using (NpgsqlDataReader reader = Command(connection, "SELECT cardno, barcode, owner, points, fk_orgjed FROM card WHERE sifrapreduzeca = @p0 AND " + column + " = @p1", sifraPreduzeca, value).ExecuteReader())
+                {
+                    if (reader.Read())
+                    {
+                        info.CardNo = reader.GetString(0);
+                        info.BarCode = reader[1] as string;
+                        info.Owner = reader[2] as string;
+                        info.Points = reader.GetDecimal(3);
+                        info.IsValid = fk_orgjed == 0 || reader.IsDBNull(4) || reader.GetInt32(4) == fk_orgjed;
+                        message = "CardNotValidHere";
+                    }
+                }
+            }
+            info.Message = info.IsValid ? null : GetMessage(connection, jezik_id, message);
+            return info;
+        }
+
+        /// <summary>Text of a message code in the language jezik_id</summary>
+        private static string GetMessage(NpgsqlConnection connection, int jezik_id, string code)
+        {
+            return (string)Command(connection, "SELECT text FROM message WHERE jezik_id = @p0 AND code = @p1", jezik_id, code).ExecuteScalar();
+        }
+
+        /// <summary>Command taking the values as parameters @p0, @p1, ...</summary>
+        private static NpgsqlCommand Command(NpgsqlConnection connection, string sql, params object[] values)
+        {
+            NpgsqlCommand command = new NpgsqlCommand(sql, connection);
+            for (int i = 0; i < values.Length; i++)
+            {
+                command.Parameters.AddWithValue("p" + i, values[i] ?? DBNull.Value);
+            }
+            return command;
+        }
+
+        private NpgsqlConnection Open()
+        {
+            NpgsqlConnection connection = new NpgsqlConnection(this.Setting("ConnectionString"));
+            connection.Open();
+            return connection;
+        }
+
+        private string Setting(string key)
+        {
+            return this.applicationContext == null ? ConfigurationManager.AppSettings[key] : this.applicationContext.AppSettings.Settings[key].Value;
+        }
+
+        private void WriteLog([CallerMemberName] string operation = null)
+        {
+            Log.InfoFormat("{0} called by {1}", operation, this.clientAddress);
+        }
+    }
+}

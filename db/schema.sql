@@ -9,6 +9,20 @@ CREATE TABLE IF NOT EXISTS card (
     PRIMARY KEY (sifrapreduzeca, cardno)
 );
 
+CREATE TABLE IF NOT EXISTS card_transaction (
+    id serial PRIMARY KEY,
+    sifrapreduzeca int NOT NULL,
+    cardno varchar(50) NOT NULL,
+    transactiontype varchar(10) NOT NULL,
+    amount numeric NOT NULL,
+    points numeric NOT NULL,
+    fk_oj int,
+    brojkase int,
+    fk_kasir int,
+    id_racuna uuid,
+    transactiondate timestamp NOT NULL
+);
+
 CREATE TABLE IF NOT EXISTS message (
     jezik_id int NOT NULL,
     code varchar(30) NOT NULL,

@@ -85,24 +85,66 @@ namespace LoyaltyCardImplementation
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// Records a sale for the company and language of the settings
+        /// </summary>
         public LoyaltyCardInfo SetTransaction(SetTransactionOnLine sto)
         {
-            throw new NotImplementedException();
+            return this.SetTransaction(this.SifraPreduzeca, this.JezikId, sto);
         }
 
+        /// <summary>
+        /// Records a sale dated now and adds its points to the card (takes them off for a return)
+        /// </summary>
         public LoyaltyCardInfo SetTransaction(int sifraPreduzeca, int jezik_id, SetTransactionOnLine sto)
         {
-            throw new NotImplementedException();
+            this.WriteLog();
+            return this.Store(sifraPreduzeca, jezik_id, sto, null);
         }
 
+        /// <summary>
+        /// Records a sale the cash desk kept in its cache, for the company and language of the settings
+        /// </summary>
         public LoyaltyCardInfo SetTransactionRetry(SetTransactionOnLineRetry sto)
         {
-            throw new NotImplementedException();
+            return this.SetTransactionRetry(this.SifraPreduzeca, this.JezikId, sto);
         }
 
+        /// <summary>
+        /// Records a sale dated TransactionDate, unless its receipt and type are recorded already
+        /// </summary>
         public LoyaltyCardInfo SetTransactionRetry(int sifraPreduzeca, int jezik_id, SetTransactionOnLineRetry sto)
         {
-            throw new NotImplementedException();
+            this.WriteLog();
+            return this.Store(sifraPreduzeca, jezik_id, sto, sto.TransactionDate);
+        }
+
+        /// <summary>
+        /// Stores a sale on a valid card and returns the card with its new balance; a retry (with its date) is stored once
+        /// </summary>
+        private LoyaltyCardInfo Store(int sifraPreduzeca, int jezik_id, SetTransactionOnLine sto, DateTime? retryDate)
+        {
+            using (NpgsqlConnection connection = this.Open())
+            {
+                LoyaltyCardInfo info = FindCard(connection, sifraPreduzeca, jezik_id, "cardno", sto.CardNo, sto.fk_oj ?? 0);
+                if (!info.IsValid)
+                {
+                    return info;
+                }
+                string type = sto.TransactionType.ToString();
+                if (retryDate != null && Command(connection, "SELECT 1 FROM card_transaction WHERE sifrapreduzeca = @p0 AND id_racuna = @p1 AND transactiontype = @p2", sifraPreduzeca, sto.id_racuna, type).ExecuteScalar() != null)
+                {
+                    info.Message = GetMessage(connection, jezik_id, "TransactionRecorded");
+                    return info;
+                }
+                decimal points = sto.Amount * decimal.Parse(this.Setting("PointsRate"), CultureInfo.InvariantCulture) * (sto.TransactionType == TransactionType.Return ? -1 : 1);
+                info.Points = (decimal)Command(
+                    connection,
+                    "WITH t AS (INSERT INTO card_transaction (sifrapreduzeca, cardno, transactiontype, amount, points, fk_oj, brojkase, fk_kasir, id_racuna, transactiondate) VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, @p9)) "
+                    + "UPDATE card SET points = points + @p4 WHERE sifrapreduzeca = @p0 AND cardno = @p1 RETURNING points",
+                    sifraPreduzeca, info.CardNo, type, sto.Amount, points, sto.fk_oj, sto.brojkase, sto.fk_kasir, sto.id_racuna, retryDate ?? DateTime.Now).ExecuteScalar();
+                return info;
+            }
         }
 
         /// <summary>

@@ -23,6 +23,20 @@ CREATE TABLE IF NOT EXISTS card_transaction (
     transactiondate timestamp NOT NULL
 );
 
+CREATE TABLE IF NOT EXISTS voucher (
+    sifrapreduzeca int NOT NULL,
+    voucher varchar(50) NOT NULL,
+    status varchar(10) NOT NULL DEFAULT 'Active',
+    value numeric NOT NULL,
+    cardno varchar(50),
+    fk_oj int,
+    brojkase int,
+    fk_kasir int,
+    id_racuna uuid,
+    changed timestamp,
+    PRIMARY KEY (sifrapreduzeca, voucher)
+);
+
 CREATE TABLE IF NOT EXISTS message (
     jezik_id int NOT NULL,
     code varchar(30) NOT NULL,

@@ -22,7 +22,9 @@ namespace Albeno.LoyaltyCard.Tests
             host.Description.Behaviors.Find<ServiceBehaviorAttribute>().InstanceContextMode = InstanceContextMode.Single;
             host.AddServiceEndpoint(typeof(ILoyaltyCardService), new BasicHttpBinding(), address);
             host.Open();
-            return new ChannelFactory<ILoyaltyCardService>(new BasicHttpBinding(), address).CreateChannel();
+            ILoyaltyCardService channel = new ChannelFactory<ILoyaltyCardService>(new BasicHttpBinding(), address).CreateChannel();
+            ((IClientChannel)channel).Open();
+            return channel;
         }
 
         /// <summary>Runs SQL with the values as parameters @p0, @p1, ... and returns the first value</summary>

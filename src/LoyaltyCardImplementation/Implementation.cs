@@ -65,24 +65,38 @@ namespace LoyaltyCardImplementation
             }
         }
 
+        /// <summary>
+        /// Reports or sets a voucher for the company and language of the settings
+        /// </summary>
         public VoucherStatusInfo GetSetVoucherInfo(string voucher, VoucherStatusType? voucherStatus, string card, int? fk_oj, int? brojkase, int? fk_kasir, Guid? id_racuna, bool revertToActive)
         {
-            throw new NotImplementedException();
+            return this.GetSetVoucherInfo(this.SifraPreduzeca, this.JezikId, voucher, voucherStatus, card, fk_oj, brojkase, fk_kasir, id_racuna, revertToActive);
         }
 
+        /// <summary>
+        /// Reports a voucher, or sets its status (Active on revertToActive) with who changed it; a Used one is not Used again
+        /// </summary>
         public VoucherStatusInfo GetSetVoucherInfo(int sifraPreduzeca, int jezik_id, string voucher, VoucherStatusType? voucherStatus, string card, int? fk_oj, int? brojkase, int? fk_kasir, Guid? id_racuna, bool revertToActive)
         {
-            throw new NotImplementedException();
+            this.WriteLog();
+            return this.Voucher(sifraPreduzeca, jezik_id, voucher, voucherStatus, card, fk_oj, brojkase, fk_kasir, id_racuna, revertToActive);
         }
 
+        /// <summary>
+        /// Reports or sets a voucher without card and receipt, for the company and language of the settings
+        /// </summary>
         public VoucherStatusInfo GetSetVoucherInfoLite(string voucher, VoucherStatusType? voucherStatus, int? fk_oj, int? brojkase, int? fk_kasir, bool revertToActive)
         {
-            throw new NotImplementedException();
+            return this.GetSetVoucherInfoLite(this.SifraPreduzeca, this.JezikId, voucher, voucherStatus, fk_oj, brojkase, fk_kasir, revertToActive);
         }
 
+        /// <summary>
+        /// Reports or sets a voucher as GetSetVoucherInfo does, without card and receipt
+        /// </summary>
         public VoucherStatusInfo GetSetVoucherInfoLite(int sifraPreduzeca, int jezik_id, string voucher, VoucherStatusType? voucherStatus, int? fk_oj, int? brojkase, int? fk_kasir, bool revertToActive)
         {
-            throw new NotImplementedException();
+            this.WriteLog();
+            return this.Voucher(sifraPreduzeca, jezik_id, voucher, voucherStatus, null, fk_oj, brojkase, fk_kasir, null, revertToActive);
         }
 
         /// <summary>
@@ -143,6 +157,44 @@ namespace LoyaltyCardImplementation
                     "WITH t AS (INSERT INTO card_transaction (sifrapreduzeca, cardno, transactiontype, amount, points, fk_oj, brojkase, fk_kasir, id_racuna, transactiondate) VALUES (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, @p9)) "
                     + "UPDATE card SET points = points + @p4 WHERE sifrapreduzeca = @p0 AND cardno = @p1 RETURNING points",
                     sifraPreduzeca, info.CardNo, type, sto.Amount, points, sto.fk_oj, sto.brojkase, sto.fk_kasir, sto.id_racuna, retryDate ?? DateTime.Now).ExecuteScalar();
+                return info;
+            }
+        }
+
+        /// <summary>
+        /// Voucher info after setting its status (Active on revertToActive; neither: only report) with who changed it
+        /// </summary>
+        private VoucherStatusInfo Voucher(int sifraPreduzeca, int jezik_id, string voucher, VoucherStatusType? voucherStatus, string card, int? fk_oj, int? brojkase, int? fk_kasir, Guid? id_racuna, bool revertToActive)
+        {
+            VoucherStatusType? status = revertToActive ? VoucherStatusType.Active : voucherStatus;
+            VoucherStatusInfo info = new VoucherStatusInfo { Voucher = voucher };
+            using (NpgsqlConnection connection = this.Open())
+            {
+                using (NpgsqlDataReader reader = Command(connection, "SELECT status, value FROM voucher WHERE sifrapreduzeca = @p0 AND voucher = @p1", sifraPreduzeca, voucher).ExecuteReader())
+                {
+                    if (!reader.Read())
+                    {
+                        reader.Close();
+                        info.Message = GetMessage(connection, jezik_id, "VoucherNotFound");
+                        return info;
+                    }
+                    info.Status = (VoucherStatusType)Enum.Parse(typeof(VoucherStatusType), reader.GetString(0));
+                    info.Value = reader.GetDecimal(1);
+                }
+                if (status != null && !(status == VoucherStatusType.Used && info.Status == VoucherStatusType.Used))
+                {
+                    Command(
+                        connection,
+                        "UPDATE voucher SET status = @p2, cardno = @p3, fk_oj = @p4, brojkase = @p5, fk_kasir = @p6, id_racuna = @p7, changed = now() WHERE sifrapreduzeca = @p0 AND voucher = @p1",
+                        sifraPreduzeca, voucher, status.ToString(), card, fk_oj, brojkase, fk_kasir, id_racuna).ExecuteNonQuery();
+                    info.Status = status.Value;
+                    info.IsValid = true;
+                }
+                else
+                {
+                    info.IsValid = info.Status == VoucherStatusType.Active;
+                    info.Message = info.IsValid ? null : GetMessage(connection, jezik_id, "VoucherUsed");
+                }
                 return info;
             }
         }

@@ -39,7 +39,7 @@ namespace Albeno.LoyaltyCard
         /// (X-Forwarded-For header when present, otherwise the remote endpoint address)
         /// </summary>
         /// <returns>Implementation</returns>
-        private Implementation GetOperationContext()
+        private Implementation CreateImplementation()
         {
             MessageProperties properties = OperationContext.Current.IncomingMessageProperties;
             RemoteEndpointMessageProperty endpoint = properties[RemoteEndpointMessageProperty.Name] as RemoteEndpointMessageProperty;
@@ -67,8 +67,7 @@ namespace Albeno.LoyaltyCard
         /// <returns>LoyaltyCardInfo</returns>
         public LoyaltyCardInfo GetCardInfo(string searchCard, int? fk_orgjed)
         {
-            Implementation test = this.GetOperationContext();
-            return test.GetCardInfo(searchCard, fk_orgjed ?? 0);
+            return this.CreateImplementation().GetCardInfo(searchCard, fk_orgjed ?? 0);
         }
 
         /// <summary>
@@ -85,8 +84,7 @@ namespace Albeno.LoyaltyCard
         /// <returns>VoucherStatusInfo</returns>
         public VoucherStatusInfo GetSetVoucherInfo(string voucher, VoucherStatusType? voucherStatus = null, string card = null, int? fk_oj = null, int? brojkase = null, int? fk_kasir = null, Guid? id_racuna = null, bool revertToActive = false)
         {
-            Implementation test = this.GetOperationContext();
-            return test.GetSetVoucherInfo(voucher, voucherStatus, card, fk_oj, brojkase, fk_kasir, id_racuna, revertToActive);
+            return this.CreateImplementation().GetSetVoucherInfo(voucher, voucherStatus, card, fk_oj, brojkase, fk_kasir, id_racuna, revertToActive);
         }
 
         /// <summary>
@@ -96,8 +94,7 @@ namespace Albeno.LoyaltyCard
         /// <returns>LoyaltyCardInfo</returns>
         public LoyaltyCardInfo SetTransaction(SetTransactionOnLine sto)
         {
-            Implementation test = this.GetOperationContext();
-            return test.SetTransaction(sto);
+            return this.CreateImplementation().SetTransaction(sto);
         }
 
         /// <summary>
@@ -107,8 +104,7 @@ namespace Albeno.LoyaltyCard
         /// <returns>LoyaltyCardInfo</returns>
         public LoyaltyCardInfo SetTransactionRetry(SetTransactionOnLineRetry sto)
         {
-            Implementation test = this.GetOperationContext();            
-            return test.SetTransactionRetry(sto);
+            return this.CreateImplementation().SetTransactionRetry(sto);
         }
 
         /// <summary>
@@ -123,8 +119,7 @@ namespace Albeno.LoyaltyCard
         /// <returns>VoucherStatusInfo</returns>
         public VoucherStatusInfo GetSetVoucherInfoLite(string voucher, VoucherStatusType? voucherStatus = null, int? fk_oj = null, int? brojkase = null, int? fk_kasir = null, bool revertToActive = false)
         {
-            Implementation test = this.GetOperationContext();
-            return test.GetSetVoucherInfoLite(voucher, voucherStatus, fk_oj, brojkase, fk_kasir, revertToActive);
+            return this.CreateImplementation().GetSetVoucherInfoLite(voucher, voucherStatus, fk_oj, brojkase, fk_kasir, revertToActive);
         }
 
         /// <summary>
@@ -137,8 +132,7 @@ namespace Albeno.LoyaltyCard
         /// <returns>LoyaltyCardInfo</returns>
         public LoyaltyCardInfo GetCardInfo2(int sifraPreduzeca, int jezik_id, string searchCard, int? fk_orgjed)
         {
-            Implementation test = this.GetOperationContext();
-            return test.GetCardInfo(sifraPreduzeca, jezik_id, searchCard, fk_orgjed ?? 0);
+            return this.CreateImplementation().GetCardInfo(sifraPreduzeca, jezik_id, searchCard, fk_orgjed ?? 0);
         }
 
         /// <summary>
@@ -157,8 +151,7 @@ namespace Albeno.LoyaltyCard
         /// <returns>VoucherStatusInfo</returns>
         public VoucherStatusInfo GetSetVoucherInfo2(int sifraPreduzeca, int jezik_id, string voucher, VoucherStatusType? voucherStatus = null, string card = null, int? fk_oj = null, int? brojkase = null, int? fk_kasir = null, Guid? id_racuna = null, bool revertToActive = false)
         {
-            Implementation test = this.GetOperationContext();
-            return test.GetSetVoucherInfo(sifraPreduzeca, jezik_id, voucher, voucherStatus, card, fk_oj, brojkase, fk_kasir, id_racuna, revertToActive);
+            return this.CreateImplementation().GetSetVoucherInfo(sifraPreduzeca, jezik_id, voucher, voucherStatus, card, fk_oj, brojkase, fk_kasir, id_racuna, revertToActive);
         }
 
         /// <summary>
@@ -170,8 +163,7 @@ namespace Albeno.LoyaltyCard
         /// <returns>LoyaltyCardInfo</returns>
         public LoyaltyCardInfo SetTransaction2(int sifraPreduzeca, int jezik_id, SetTransactionOnLine sto)
         {
-            Implementation test = this.GetOperationContext();
-            return test.SetTransaction(sifraPreduzeca, jezik_id, sto);
+            return this.CreateImplementation().SetTransaction(sifraPreduzeca, jezik_id, sto);
         }
         
         /// <summary>
@@ -183,8 +175,7 @@ namespace Albeno.LoyaltyCard
         /// <returns>LoyaltyCardInfo</returns>
         public LoyaltyCardInfo SetTransactionRetry2(int sifraPreduzeca, int jezik_id, SetTransactionOnLineRetry sto)
         {
-            Implementation test = this.GetOperationContext();
-            return test.SetTransactionRetry(sifraPreduzeca, jezik_id, sto);
+            return this.CreateImplementation().SetTransactionRetry(sifraPreduzeca, jezik_id, sto);
         }
 
         /// <summary>
@@ -201,8 +192,7 @@ namespace Albeno.LoyaltyCard
         /// <returns>VoucherStatusInfo</returns>
         public VoucherStatusInfo GetSetVoucherInfoLite2(int sifraPreduzeca, int jezik_id, string voucher, VoucherStatusType? voucherStatus = null, int? fk_oj = null, int? brojkase = null, int? fk_kasir = null, bool revertToActive = false)
         {
-            Implementation test = this.GetOperationContext();
-            return test.GetSetVoucherInfoLite(sifraPreduzeca, jezik_id, voucher, voucherStatus, fk_oj, brojkase, fk_kasir, revertToActive);
+            return this.CreateImplementation().GetSetVoucherInfoLite(sifraPreduzeca, jezik_id, voucher, voucherStatus, fk_oj, brojkase, fk_kasir, revertToActive);
         }
 
     }

@@ -1,10 +1,8 @@
 using System;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
-using Albeno.LoyaltyCard;
 using LoyaltyCardHelperUtil;
 using LoyaltyCardImplementation;
-using log4net;
 
 namespace Albeno.LoyaltyCard
 {

@@ -20,7 +20,7 @@ namespace Albeno.LoyaltyCard
         LoyaltyCardInfo GetCardInfo(string searchCard, int? fk_orgjed);
 
 		/// <summary>
-		/// Contract for CReason data filtering,fetching and inserting
+		/// Contract for voucher data filtering,fetching and inserting
 		/// </summary>
 		/// <param name="voucher">Id of promotional voucher</param>
 		/// <param name="voucherStatus">Status of voucher</param>
@@ -51,7 +51,7 @@ namespace Albeno.LoyaltyCard
         LoyaltyCardInfo SetTransactionRetry(SetTransactionOnLineRetry sto);
 
 		/// <summary>
-		/// Contract for CReason data filtering,fetching and inserting
+		/// Contract for voucher data filtering,fetching and inserting
 		/// </summary>
 		/// <param name="voucher">Id of promotional voucher</param>
 		/// <param name="voucherStatus">Status of voucher</param>
@@ -75,7 +75,7 @@ namespace Albeno.LoyaltyCard
         LoyaltyCardInfo GetCardInfo2(int sifraPreduzeca, int jezik_id, string searchCard, int? fk_orgjed);
 
         /// <summary>
-        /// Contract for CReason data filtering,fetching and inserting
+        /// Contract for voucher data filtering,fetching and inserting
         /// </summary>
         /// <param name="sifraPreduzeca">Sifra ustanove</param>
         /// <param name="jezik_id">Jezik ustanove</param>
@@ -112,7 +112,7 @@ namespace Albeno.LoyaltyCard
         LoyaltyCardInfo SetTransactionRetry2(int sifraPreduzeca, int jezik_id, SetTransactionOnLineRetry sto);
 
         /// <summary>
-        /// Contract for CReason data filtering,fetching and inserting
+        /// Contract for voucher data filtering,fetching and inserting
         /// </summary>
         /// <param name="sifraPreduzeca">Sifra ustanove</param>
         /// <param name="jezik_id">Jezik ustanove</param>

@@ -69,7 +69,7 @@ namespace Albeno.LoyaltyCard
         }
 
         /// <summary>
-        /// Web method for CReason data filtering and fetching
+        /// Web method for voucher data filtering and fetching
         /// </summary>
         /// <param name="voucher">Id of Promotional Voucher</param>
         /// <param name="voucherStatus">Voucher status, recieving from calling any methods not effecting voucher status should be null</param>
@@ -106,7 +106,7 @@ namespace Albeno.LoyaltyCard
         }
 
         /// <summary>
-        /// Web method for CReason data filtering and fetching
+        /// Web method for voucher data filtering and fetching
         /// </summary>
         /// <param name="voucher">Id of Promotional Voucher</param>
         /// <param name="voucherStatus">Voucher status, recieving from calling any methods not effecting voucher status should be null</param>
@@ -134,7 +134,7 @@ namespace Albeno.LoyaltyCard
         }
 
         /// <summary>
-        /// Web method for CReason data filtering and fetching
+        /// Web method for voucher data filtering and fetching
         /// </summary>
         /// <param name="sifraPreduzeca">Sifra ustanove</param>
         /// <param name="jezik_id">Jezik ustanove</param>
@@ -177,7 +177,7 @@ namespace Albeno.LoyaltyCard
         }
 
         /// <summary>
-        /// Web method for CReason data filtering and fetching
+        /// Web method for voucher data filtering and fetching
         /// </summary>
         /// <param name="sifraPreduzeca">Sifra ustanove</param>
         /// <param name="jezik_id">Jezik ustanove</param>

@@ -20,6 +20,10 @@ namespace LoyaltyCardImplementation
         /// <summary>Card search condition: "CardNo = 'xxxxxxxxx'" or "BarCode = 'xxxxxxxxx'"</summary>
         private static readonly Regex SearchCard = new Regex(@"^\s*(CardNo|BarCode)\s*=\s*'([^']*)'\s*$", RegexOptions.IgnoreCase);
 
+        /// <summary>applicationContext.config in the application's folder, read once like the host's own settings</summary>
+        private static readonly Lazy<Configuration> ApplicationContextFile = new Lazy<Configuration>(() => ConfigurationManager.OpenMappedExeConfiguration(
+            new ExeConfigurationFileMap { ExeConfigFilename = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "applicationContext.config") }, ConfigurationUserLevel.None));
+
         private readonly string clientAddress;
 
         /// <summary>Settings of applicationContext.config; null when the host's own are read</summary>
@@ -35,8 +39,7 @@ namespace LoyaltyCardImplementation
             this.clientAddress = clientAddress;
             if (!isWebApp)
             {
-                ExeConfigurationFileMap map = new ExeConfigurationFileMap { ExeConfigFilename = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "applicationContext.config") };
-                this.applicationContext = ConfigurationManager.OpenMappedExeConfiguration(map, ConfigurationUserLevel.None);
+                this.applicationContext = ApplicationContextFile.Value;
             }
         }
 
